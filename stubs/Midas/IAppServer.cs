@@ -1,0 +1,17 @@
+// Stand-in for IAppServer of the MIDAS COM type library, which no registry serves:
+// only the seven AS_ members that KNmHenti implements, with the same signatures.
+using System;
+
+namespace Midas
+{
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+        object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData);
+        object AS_DataRequest(string ProviderName, object Data);
+        object AS_GetProviderNames();
+        object AS_GetParams(string ProviderName, ref object OwnerData);
+        object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData);
+        void AS_Execute(String ProviderName, String CommandText, ref Object Params, ref Object OwnerData);
+    }
+}
