@@ -314,13 +314,13 @@ namespace KNmHentiBD
 
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException timeoutEx)
             {
                 p_data_out = 0;
                 p_txtError = timeoutEx.Message;
-                return 0;
+                return 1;
             }
 
             catch (Exception e)

@@ -25,7 +25,7 @@ public class AppServerProcess : IDisposable
         Assert.True(ready.Wait(30000) && !process.HasExited, "the stand-in app server did not start");
     }
 
-    private static int FreePort()
+    internal static int FreePort()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

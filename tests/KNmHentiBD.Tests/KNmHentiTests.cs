@@ -54,6 +54,11 @@ public class KNmHentiTests : IClassFixture<AppServerProcess>
             Assert.Equal(1, code);
             Assert.Equal("Usuario no informado", error);
         }
+        using (Connect(AppServerProcess.FreePort(), "usuario", out code, out data, out error))
+        {
+            Assert.Equal(1, code);
+            Assert.NotEmpty(error);
+        }
     }
 
     [Fact]
@@ -199,5 +204,10 @@ public class KNmHentiTests : IClassFixture<AppServerProcess>
     public void ARefusedLoginAgainBecomesACOMException()
     {
         AfterARestart("", client => Assert.Equal("Usuario no informado", Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "select 1" }, out _, out _)).Message));
+
+        AppServerProcess own = new AppServerProcess();
+        KNmHenti unreachable = Connect(own.Port, "usuario", out _, out _, out _);
+        own.Dispose();
+        Assert.Throws<COMException>(() => unreachable.EjecutarSQL(new object[] { "select 1" }, out _, out _));
     }
 }
