@@ -95,10 +95,7 @@ namespace KNmHentiBD
             }
             catch (TimeoutException timeoutEx)
             {
-                InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null) return DBNull.Value;
-                return result;
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -567,15 +564,7 @@ namespace KNmHentiBD
             }
             catch (TimeoutException timeoutEx)
             {
-                InicializaServer();
-                object[] myArray;
-                object[] myArrayOut;
-                myArray = (object[])pDataIN;
-
-                int x = com.EjecutarSQL(myArray, out myArrayOut, out pStError);
-                pDataOUT = myArrayOut;
-                return x;
-
+                throw new COMException(timeoutEx.GetType().FullName + "  " + Message);
             }
 
             catch (Exception e)

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Xunit;
 
@@ -32,6 +33,15 @@ public class AppServerProcess : IDisposable
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         return port;
+    }
+
+    [DllImport("libc")]
+    private static extern int kill(int pid, int signal);
+
+    // Stops the stand-in (SIGSTOP) without closing its connections, so that a call waits for its answer until it times out.
+    public void Pause()
+    {
+        kill(process.Id, 19);
     }
 
     public void Dispose()

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using KNmHentiBD;
 using Xunit;
 
@@ -209,5 +210,19 @@ public class KNmHentiTests : IClassFixture<AppServerProcess>
         KNmHenti unreachable = Connect(own.Port, "usuario", out _, out _, out _);
         own.Dispose();
         Assert.Throws<COMException>(() => unreachable.EjecutarSQL(new object[] { "select 1" }, out _, out _));
+    }
+
+    // The server may have applied a write whose answer timed out, so the write is reported, not sent again.
+    [Fact]
+    public void AWriteThatTimesOutIsNotSentAgain()
+    {
+        using AppServerProcess own = new AppServerProcess();
+        KNmHenti updates = Connect(own.Port, "usuario", out _, out _, out _);
+        KNmHenti sql = Connect(own.Port, "usuario", out _, out _, out _);
+        own.Pause();
+        object owner = "dueno";
+        Task<COMException> applied = Task.Run(() => Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("clientes", new object[] { "delta" }, 0, out _, ref owner)));
+        Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "update" }, out _, out _)).Message);
+        Assert.Contains("El tiempo de inactividad ha sido superado", applied.Result.Message);
     }
 }
