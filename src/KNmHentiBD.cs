@@ -13,7 +13,7 @@ namespace KNmHentiBD
 
         //FUNCIONES Y PROCEDIMIENTOS CUANDO SE INVOCA A TRAVÉS DE OBJETOS COM
 
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String host, String port);
 
         int ProgramLogin(object p_data_in, out Object p_data_out, out string p_txtError);
 
@@ -39,8 +39,8 @@ namespace KNmHentiBD
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_host;
+        private String g_port;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -52,18 +52,18 @@ namespace KNmHentiBD
 
 		private void InicializaServer()
 		{
-			Set_Appserver(g_valueA, g_valueB);
+			Set_Appserver(g_host, g_port);
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
 			{
 				throw new COMException(g_Txterror);
 			}
 		}
 
-		public void Set_Appserver(String valueA, String valueB)
+		public void Set_Appserver(String host, String port)
 		{ 
-			g_valueA = valueA;
-			g_valueB = valueB;
-            com = new ServiceWrapper<ServiceReference.IKNmHentiWCF>(valueA, valueB).Channel;
+			g_host = host;
+			g_port = port;
+            com = new ServiceWrapper<ServiceReference.IKNmHentiWCF>(host, port).Channel;
         }
 
 		private void OnChannelFaulted(object sender, EventArgs e)
