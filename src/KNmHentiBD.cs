@@ -293,11 +293,9 @@ namespace KNmHentiBD
             try
             {
                 g_data_in = p_data_in;
-                object[] p_data_inArray;
-                p_data_inArray = (object[])p_data_in;
-                object[] intArray;
-                int x = com.ProgramLogin(p_data_inArray, out intArray, out  p_txtError);
-                p_data_out = intArray;
+                object[] dataOutArray;
+                int x = com.ProgramLogin((object[])p_data_in, out dataOutArray, out  p_txtError);
+                p_data_out = dataOutArray;
                 return x;
 
             }
@@ -340,9 +338,9 @@ namespace KNmHentiBD
 
             try
             {
-                object[] intArray;
-                int x = com.Generic(pData, out intArray);
-                pDataOUT = intArray;
+                object[] dataOutArray;
+                int x = com.Generic(pData, out dataOutArray);
+                pDataOUT = dataOutArray;
                 return x;
 
             }
@@ -438,11 +436,9 @@ namespace KNmHentiBD
         {
             try
             {
-                object[] pStProgramaArreglo;
-                pStProgramaArreglo = (object[])pArrPrograma;
-                object[] intArray;
-                com.BuscarPathProgramaArreglo(pStProgramaArreglo, pStParams, pStTipUsua, pStCodUsua, out intArray);
-                pDataOUT = intArray;
+                object[] dataOutArray;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOutArray);
+                pDataOUT = dataOutArray;
             }
             catch (FaultException e)
             {
@@ -471,10 +467,7 @@ namespace KNmHentiBD
         {
             try
             {
-                object[] myArray;
-                myArray = (object[])pDataIN;
-                int x = com.GenerarRMT(myArray);
-                return x;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -504,9 +497,7 @@ namespace KNmHentiBD
         {
             try
             {
-                object[] myArray;
-                myArray = (object[])pDataIN;
-                com.AsignaEmpresa(myArray);
+                com.AsignaEmpresa((object[])pDataIN);
 
             }
             catch (FaultException e)
@@ -536,12 +527,9 @@ namespace KNmHentiBD
         {
             try
             {
-                object[] myArray;
-                object[] myArrayOut;
-                myArray = (object[])pDataIN;
-
-                int x = com.EjecutarSQL(myArray, out myArrayOut, out pStError);
-                pDataOUT = myArrayOut;
+                object[] dataOutArray;
+                int x = com.EjecutarSQL((object[])pDataIN, out dataOutArray, out pStError);
+                pDataOUT = dataOutArray;
                 return x;
 
             }
@@ -553,12 +541,9 @@ namespace KNmHentiBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object[] myArray;
-                object[] myArrayOut;
-                myArray = (object[])pDataIN;
-
-                int x = com.EjecutarSQL(myArray, out myArrayOut, out pStError);
-                pDataOUT = myArrayOut;
+                object[] dataOutArray;
+                int x = com.EjecutarSQL((object[])pDataIN, out dataOutArray, out pStError);
+                pDataOUT = dataOutArray;
                 return x;
 
             }
