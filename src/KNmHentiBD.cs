@@ -110,7 +110,7 @@ namespace KNmHentiBD
             if (Params is DBNull) Params = "";
 
             object[] paramsArray;
-            if (Params is Object[] && !(Params is DBNull))
+            if (Params is Object[])
                 paramsArray = (Object[])Params;
             else
             {
